@@ -1,0 +1,13 @@
+using VallaLio.Business.Membership.Data.Context;
+using VallaLio.Business.Membership.Migrations;
+using VallaLio.Seed.NLayer.Data.EntityFramework;
+
+namespace VallaLio.Business.Membership.Data.Migrations
+{
+    /// <summary>
+    /// Criação das tabelas e atualizações do banco do Membership
+    /// </summary>
+    public class MembershipMigration : EfMigrateDatabaseToLatestVersion<MembershipContext, Configuration>
+    {
+    }
+}

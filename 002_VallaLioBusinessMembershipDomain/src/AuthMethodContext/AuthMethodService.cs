@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VallaLio.Seed.NLayer;
+using VallaLio.Seed.NLayer.Data;
+using VallaLio.Seed.NLayer.ExceptionHandling;
+using VallaLio.Business.Membership.Service.BaseDto;
+using VallaLio.Business.Membership.Domain.UserContext;
+
+namespace VallaLio.Business.Membership.Domain.AuthMethodContext
+{
+    /// <summary>
+    /// Routes each call to the authentication plugin registered under the attributes' method code;
+    /// the plugin is resolved again on every call.
+    /// </summary>
+    public class AuthMethodService
+    {
+        private readonly IDataContext context;
+
+        /// <param name="context">Contexto de datos.</param>
+        public AuthMethodService(IDataContext context)
+        {
+            this.context = context;
+        }
+
+        public User AuthUser( ICollection<AuthAttributeDto> authAttributeInfo )
+        {
+            return InstancePlugin(authAttributeInfo).AuthUser(authAttributeInfo, this.context);
+        }
+
+        public User GetUser(ICollection<AuthAttributeDto> authAttributeInfo)
+        {
+            return InstancePlugin(authAttributeInfo).GetUser(authAttributeInfo, context);
+        }
+
+        public void LocateAndApplyAuthMethod( ICollection<AuthAttributeDto> authAttributeInfo, User user )
+        {
+            // A mixed set is split by method code so each group reaches its own plugin; two codes
+            // give two plugin calls, in order of first appearance.
+            string[] authMethodArray = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
+            for (int i = 0; i < authMethodArray.Length; i++)
+            {
+                var authMet = authMethodArray[i];
+                // Every group holds exactly one code, so InstancePlugin accepts it; an empty
+                // collection makes no calls at all.
+                ApplyAuthMethod(authAttributeInfo.Where(r => r.AuthMethodCode.Equals(authMet)).ToArray(), user);
+            }
+        }
+
+        public void ApplyAuthMethod(ICollection<AuthAttributeDto> authAttributeInfo, User user)
+        {
+            InstancePlugin(authAttributeInfo).ApplyAuthMethod(authAttributeInfo, user, this.context);
+        }
+
+        private static Business.Membership.Domain.AuthMethodContext.IAuthMethodPluginService 
+            InstancePlugin(IEnumerable<AuthAttributeDto> authAttributeInfo)
+        {
+            // Zero codes (empty input) or more than one code both throw here, so AuthUser and
+            // GetUser need a single-method set.
+            var authMethodArray = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
+            if (authMethodArray.Count() != 1)
+            {
+                throw new Seed.NLayer.ExceptionHandling.OperativityException("Metodo de autenticación no informado.", "AuthMethodUninformed");
+            }
+            
+            // The method code is the registration key in the root container; an unknown code comes
+            // back null and is reported as not installed.
+            var authMethodPlugin = Seed.Dependency.DiContainerFactory.RootContainer.Resolve<IAuthMethodPluginService>(authMethodArray.First());
+            if (authMethodPlugin == null)
+            {
+                throw new Seed.NLayer.ExceptionHandling.OperativityException(string.Format("Plugin de autenticación: [{0}], no instalado.", authMethodArray.First()),
+                                                                             "AuthMethodIsNotInstaled");
+            }
+            return authMethodPlugin;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+using VallaLio.Seed.Core.Helpers;
+using VallaLio.Seed.NLayer.Domain;
+using VallaLio.Seed.NLayer.Domain.Specification;
+
+
+namespace VallaLio.Business.Membership.Domain.UserContext
+{
+    public class UserSpecification
+    {
+        public static ISpecification<User> UserByMember(string appCode, Guid memberId)
+        {
+            // Both the application code, compared ignoring case, and the member id must match, so
+            // a member has a separate user in each application.
+            var spec = new DirectSpecification<User>(
+                u => u.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase) &&
+                u.Member.Id == memberId);
+            return spec;
+        }
+    }
+}

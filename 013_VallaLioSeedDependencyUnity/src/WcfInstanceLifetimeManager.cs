@@ -1,0 +1,42 @@
+using System;
+using Microsoft.Practices.Unity;
+
+namespace VallaLio.Seed.Dependency.Unity
+{
+    // Lifetime manager for instances in WCF per instance extension
+    class WcfInstanceLifeTimeManager : LifetimeManager
+    {
+        // Instance key
+        private readonly Guid key;
+
+        // Default constructor
+        public WcfInstanceLifeTimeManager()
+        {
+            // Generate unique key
+            this.key = Guid.NewGuid();
+        }
+
+        // Return value
+        public override object GetValue()
+        {
+            // The extension and its items are created on first use, so a new instance yields
+            // whatever Find returns for an absent key.
+            return WcfInstanceExtension.Current.Items.Find(this.key);
+        }
+
+        // Set value
+        public override void SetValue(object newValue)
+        {
+            // Each manager keys its value by its own Guid, so registrations sharing one instance
+            // never overwrite each other.
+            WcfInstanceExtension.Current.Items.Set(this.key, newValue);
+        }
+
+        // Remove value
+        public override void RemoveValue()
+        {
+            // This fails outside an operation context, because Current is null there.
+            WcfInstanceExtension.Current.Items.Remove(this.key);
+        }
+    }
+}
