@@ -10,6 +10,8 @@ using VallaLio.Seed.NLayer.Domain;
 
 namespace VallaLio.Seed.NLayer.Data.EntityFramework
 {
+    using IDataContext = VallaLio.Seed.NLayer.Domain.IDataContext;
+
     /// <summary>
     /// Base for application contexts; wraps DbContext change tracking so repositories work through
     /// IQueryableDataContext instead of DbContext itself.

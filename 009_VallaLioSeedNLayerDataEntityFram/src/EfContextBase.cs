@@ -155,6 +155,18 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
             return new EfDataView<TEntity, TKey>(this);
         }
 
+        /// <summary>
+        /// The index name the migrations use: x => x.Code on Role gives "__IX_Role_Code", and an
+        /// anonymous object names several fields in order, x => new { x.A, x.B } giving "__IX_T_A_B".
+        /// </summary>
+        protected static string GetIndexName<TModel>(Expression<Func<TModel, object>> expression)
+        {
+            var fields = expression.Body is NewExpression
+                ? ((NewExpression)expression.Body).Members.Select(member => member.Name)
+                : new[] { MemberHelper.Name<TModel>(expression) };
+            return SqlExHelper.GetIndexName(typeof(TModel).Name, string.Join("_", fields));
+        }
+
         public void CreateIndexEx<TModel>(Expression<Func<TModel, object>> expression, bool unique = false)
         {
             string tableName = typeof(TModel).Name;

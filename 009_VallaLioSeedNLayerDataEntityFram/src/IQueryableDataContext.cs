@@ -3,6 +3,8 @@ using VallaLio.Seed.NLayer.Domain;
 
 namespace VallaLio.Seed.NLayer.Data.EntityFramework
 {
+    using IDataContext = VallaLio.Seed.NLayer.Domain.IDataContext;
+
     /// <summary>
     /// Interface to DbContext 4.0 or higher (DbContext API)
     /// </summary>

@@ -11,6 +11,8 @@ using VallaLio.Seed.NLayer.Data.EntityFramework.Resources;
 
 namespace VallaLio.Seed.NLayer.Data.EntityFramework
 {
+    using IDataContext = VallaLio.Seed.NLayer.Domain.IDataContext;
+
     public class Repository<TEntity> : IRepository<TEntity> where TEntity : Entity, new()
     {
         private readonly IQueryableDataContext context; // Este contexto restringe no escopo e nos métodos do repositório o uso de métodos de commit de mudanças e outros que não façam sentido na camada de repositório

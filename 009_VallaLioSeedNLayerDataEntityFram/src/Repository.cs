@@ -13,6 +13,8 @@ using VallaLio.Seed.NLayer.ExceptionHandling;
 
 namespace VallaLio.Seed.NLayer.Data.EntityFramework
 {
+    using IDataContext = VallaLio.Seed.NLayer.Domain.IDataContext;
+
     /// <summary>
     /// Generic repository over one entity type with key type T; all work goes through the supplied
     /// context.

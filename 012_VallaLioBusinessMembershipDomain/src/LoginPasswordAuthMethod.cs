@@ -5,10 +5,8 @@ using VallaLio.Business.Membership.Code;
 using VallaLio.Business.Membership.Domain.UserContext;
 using VallaLio.Business.Membership.Helper;
 using VallaLio.Business.Membership.Service.BaseDto;
-using VallaLio.Seed.Extensions;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.ExceptionHandling;
-using VallaLio.Seed.NLayer.Service;
 using VallaLio.Seed.Validator;
 
 namespace VallaLio.Business.Membership.Domain.AuthMethodContext

@@ -1,10 +1,10 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity.Lifetime;
 
 namespace VallaLio.Seed.Dependency.Unity
 {
     // Lifetime manager for instances in WCF per instance extension
-    class WcfInstanceLifeTimeManager : LifetimeManager
+    class WcfInstanceLifeTimeManager : LifetimeManager, ITypeLifetimeManager
     {
         // Instance key
         private readonly Guid key;
@@ -17,15 +17,15 @@ namespace VallaLio.Seed.Dependency.Unity
         }
 
         // Return value
-        public override object GetValue()
+        public override object GetValue(ILifetimeContainer container = null)
         {
             // The extension and its items are created on first use, so a new instance yields
             // whatever Find returns for an absent key.
-            return WcfInstanceExtension.Current.Items.Find(this.key);
+            return WcfInstanceExtension.Current.Items.Find(this.key) ?? NoValue;
         }
 
         // Set value
-        public override void SetValue(object newValue)
+        public override void SetValue(object newValue, ILifetimeContainer container = null)
         {
             // Each manager keys its value by its own Guid, so registrations sharing one instance
             // never overwrite each other.
@@ -33,10 +33,16 @@ namespace VallaLio.Seed.Dependency.Unity
         }
 
         // Remove value
-        public override void RemoveValue()
+        public override void RemoveValue(ILifetimeContainer container = null)
         {
             // This fails outside an operation context, because Current is null there.
             WcfInstanceExtension.Current.Items.Remove(this.key);
+        }
+    
+        // Each registration gets its own manager, and so its own key
+        protected override LifetimeManager OnCreateLifetimeManager()
+        {
+            return new WcfInstanceLifeTimeManager();
         }
     }
 }

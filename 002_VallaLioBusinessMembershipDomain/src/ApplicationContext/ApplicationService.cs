@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using VallaLio.Business.Membership.Domain.ApplicationContext;
 using VallaLio.Seed.NLayer;
 using VallaLio.Seed.NLayer.Data;
+using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;
 

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
 using VallaLio.Business.Membership.Domain.AuthMethodContext;
-using VallaLio.Seed.Core.DataAnnotations;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;
 

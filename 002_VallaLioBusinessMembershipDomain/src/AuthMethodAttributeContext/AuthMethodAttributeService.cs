@@ -1,5 +1,6 @@
 using System.Linq;
 
+using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.ExceptionHandling;

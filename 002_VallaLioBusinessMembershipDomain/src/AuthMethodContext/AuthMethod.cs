@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
 using VallaLio.Business.Membership.Domain.AuthMethodAttributeContext;
-using VallaLio.Seed.Core.DataAnnotations;
 using VallaLio.Seed.NLayer.Domain;
 
 namespace VallaLio.Business.Membership.Domain.AuthMethodContext

@@ -33,6 +33,14 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
             return InstancePlugin(authAttributeInfo).GetUser(authAttributeInfo, context);
         }
 
+        /// <summary>
+        /// The method with this code, compared ignoring case; null when there is none.
+        /// </summary>
+        public AuthMethod GetAuthMethod(string code)
+        {
+            return context.GetView<AuthMethod, int>().Query(AuthMethodSpecification.ByCode(code)).FirstOrDefault();
+        }
+
         public void LocateAndApplyAuthMethod( ICollection<AuthAttributeDto> authAttributeInfo, User user )
         {
             // A mixed set is split by method code so each group reaches its own plugin; two codes

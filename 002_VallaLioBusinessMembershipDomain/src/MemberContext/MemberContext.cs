@@ -10,6 +10,7 @@ using VallaLio.Business.Membership.Domain.RoleContext;
 using VallaLio.Business.Membership.Resources;
 using VallaLio.Business.Membership.Service.BaseDto;
 using VallaLio.Seed.NLayer.Data;
+using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;
 using VallaLio.Seed.NLayer.ExceptionHandling;

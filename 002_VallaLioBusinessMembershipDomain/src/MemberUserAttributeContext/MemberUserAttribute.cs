@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 
-using VallaLio.Seed.Core.DataAnnotations;
 using VallaLio.Seed.NLayer.Domain;
 
 namespace VallaLio.Business.Membership.Domain.MemberUserAttributeContext

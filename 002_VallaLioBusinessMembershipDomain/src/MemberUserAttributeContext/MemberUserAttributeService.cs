@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;

@@ -6,6 +6,7 @@ using VallaLio.Business.Membership.Domain.ApplicationContext;
 using VallaLio.Business.Membership.Domain.MemberContext;
 using VallaLio.Seed.ExceptionHandling;
 using VallaLio.Seed.NLayer.Data;
+using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;
 

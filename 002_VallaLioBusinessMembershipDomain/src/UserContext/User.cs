@@ -6,6 +6,7 @@ namespace VallaLio.Business.Membership.Domain.UserContext
     using VallaLio.Business.Membership.Domain.ApplicationContext;
     using VallaLio.Business.Membership.Domain.AuthMethodContext;
     using VallaLio.Business.Membership.Domain.MemberContext;
+    using AuthMethodValue = VallaLio.Business.Membership.Domain.AuthMethodContext.AuthMethodValue;
     using VallaLio.Business.Membership.Domain.RoleContext;
     using VallaLio.Business.Membership.Resources;
     using VallaLio.Seed.NLayer.Domain;

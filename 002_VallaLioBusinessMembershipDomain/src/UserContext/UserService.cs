@@ -8,8 +8,10 @@ namespace VallaLio.Business.Membership.Domain.UserContext
     using VallaLio.Business.Membership.Domain.RoleContext;
     using VallaLio.Seed.NLayer.Domain;
     using Seed.NLayer.Data;
+    using IDataContext = VallaLio.Seed.NLayer.Data.IDataContext;
     using Helper;
     using VallaLio.Business.Membership.Domain.MemberContext;
+    using AuthMethodValue = VallaLio.Business.Membership.Domain.AuthMethodContext.AuthMethodValue;
     using System.Text.RegularExpressions;
     using VallaLio.Seed.NLayer.ExceptionHandling;
     using Resources;
@@ -48,7 +50,7 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             var userlog = authService.AuthUser(authAttributeInfo);
             // Reloads the authenticated user from the store before stamping the login date, so the
             // saved entity is the tracked copy.
-            userlog = context.GetView<User, Guid>().FullReload(ref userlog);
+            userlog = context.GetView<User, Guid>().Reload(userlog, true);
             userlog.LastLoginDate = DateTimeOffset.UtcNow;
             context.ApplyChanges();
             return userlog;

@@ -1,6 +1,5 @@
 using System;
 
-using VallaLio.Seed.Core.Helpers;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.NLayer.Domain.Specification;
 

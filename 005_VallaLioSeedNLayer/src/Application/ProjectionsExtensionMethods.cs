@@ -4,14 +4,10 @@ using System.Data;
 using System.Linq;
 using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Seed.Adapter;
-using VallaLio.Seed.Core.Logging;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
-using VallaLio.Seed.Core.Committing;
 using VallaLio.Seed.NLayer.Resources.Application;
-using VallaLio.Seed.Core;
 using System.Data.Common;
-using VallaLio.Seed.NLayer.Resources;
 
 namespace VallaLio.Seed.NLayer.Application
 {

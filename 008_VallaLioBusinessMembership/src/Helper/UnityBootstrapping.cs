@@ -8,7 +8,6 @@ namespace VallaLio.Business.Membership.Helper {
 	using VallaLio.Seed.Dependency.Unity;
 	using VallaLio.Seed.Logging;
 	using VallaLio.Seed.NLayer.Data;
-	using VallaLio.Seed.Helpers;
 	using VallaLio.Seed.Serialize;
 	using VallaLio.Seed.Validator;
 

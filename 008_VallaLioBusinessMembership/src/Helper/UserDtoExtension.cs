@@ -80,7 +80,7 @@ namespace VallaLio.Business.Membership.Helper
 
         public static void SetAttributeValue(this UserDto userDto, string attributeCode, string value, bool applyToUser = true)
         {
-            var authAttributes = new List<AttributeDto>(userDto.Attributes);
+            var authAttributes = new List<AttributeValueDto>(userDto.Attributes);
             // Both code and ApplyToUser must match, so one code can hold one user-level and one
             // other value side by side.
             var info = authAttributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (info1.ApplyToUser == applyToUser));
@@ -89,7 +89,7 @@ namespace VallaLio.Business.Membership.Helper
                 info.Value = value;
             else
             {
-                authAttributes.Add(new AttributeDto
+                authAttributes.Add(new AttributeValueDto
                 {
                     ApplyToUser = applyToUser,
                     AttributeCode = attributeCode,

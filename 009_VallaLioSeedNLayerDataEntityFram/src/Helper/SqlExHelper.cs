@@ -47,7 +47,7 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
             return query;
         }
 
-        private static string GetIndexName(string table, string fields)
+        public static string GetIndexName(string table, string fields)
         {
             // Name format is prefix, table, underscore, fields, e.g. table Order and fields A_B
             // give "__IX_Order_A_B".

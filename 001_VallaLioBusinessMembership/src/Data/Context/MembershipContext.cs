@@ -1,9 +1,9 @@
 using VallaLio.Business.Membership.Domain.ApplicationContext;
 using VallaLio.Business.Membership.Domain.AuthMethodContext;
 using VallaLio.Business.Membership.Domain.MemberContext;
+using AuthMethodValue = VallaLio.Business.Membership.Domain.AuthMethodContext.AuthMethodValue;
 using VallaLio.Business.Membership.Domain.RoleContext;
 using VallaLio.Business.Membership.Domain.UserContext;
-using VallaLio.Seed.Main.Utils;
 using VallaLio.Seed.NLayer.Data.EntityFramework;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;

@@ -3,7 +3,6 @@ using VallaLio.Business.Membership.Domain.MemberContext;
 using VallaLio.Business.Membership.Domain.UserContext;
 using VallaLio.Seed.Helper;
 using VallaLio.Seed.NLayer.Data.EntityFramework;
-using VallaLio.Seed.Rules;
 
 namespace VallaLio.Business.Membership.Data.Context
 {

@@ -9,5 +9,12 @@ namespace VallaLio.Business.Membership.Data.Migrations
     /// </summary>
     public class MembershipMigration : EfMigrateDatabaseToLatestVersion<MembershipContext, Configuration>
     {
+        /// <summary>
+        /// Applies the pending migrations of the Configuration.
+        /// </summary>
+        public override void Migrate()
+        {
+            new System.Data.Entity.Migrations.DbMigrator(new Configuration()).Update();
+        }
     }
 }
