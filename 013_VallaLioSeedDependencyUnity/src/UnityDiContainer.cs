@@ -1,6 +1,7 @@
 using VallaLio.Seed.ExceptionHandling;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Unity;
 using Unity.Lifetime;
 
@@ -159,7 +160,7 @@ namespace VallaLio.Seed.Dependency.Unity
         public IEnumerable<object> ResolveAll(Type serviceType)
         {
             // An unregistered type yields an empty list rather than an exception, unlike Resolve.
-            if (!unityContainer.IsRegistered(serviceType))
+            if (!unityContainer.Registrations.Any(r => r.RegisteredType == serviceType))
                 return new List<object>();
 
             return unityContainer.ResolveAll(serviceType);
@@ -169,7 +170,7 @@ namespace VallaLio.Seed.Dependency.Unity
         {
             // ResolveAll returns only named registrations, so a type registered only without a
             // name passes this check but can still return an empty sequence.
-            if (!this.IsRegistered<T>())
+            if (!unityContainer.Registrations.Any(r => r.RegisteredType == typeof(T)))
                 return new List<T>();
 
             return unityContainer.ResolveAll<T>();

@@ -20,7 +20,7 @@ namespace VallaLio.Seed.Dependency.Unity
         public override object GetValue(ILifetimeContainer container = null)
         {
             // The extension and its items are created on first use, so a new instance yields
-            // whatever Find returns for an absent key.
+            // Unity's NoValue in place of the null that Find returns for an absent key.
             return WcfInstanceExtension.Current.Items.Find(this.key) ?? NoValue;
         }
 

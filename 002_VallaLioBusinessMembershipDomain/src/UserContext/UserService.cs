@@ -342,12 +342,12 @@ namespace VallaLio.Business.Membership.Domain.UserContext
                 AuthMethodValue.Remove(am);
             }
 
-            // The user's Role entities themselves are removed here, not just the user's link to
-            // them.
+            // Only the user's links to its roles are removed here; the Role rows are shared
+            // with other users and stay.
             foreach (var role in user.Roles.ToList())
             {
                 ro = role;
-                Role.Remove(ro);
+                user.Roles.Remove(ro);
             }
 
 

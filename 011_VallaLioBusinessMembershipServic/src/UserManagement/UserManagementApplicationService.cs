@@ -29,11 +29,11 @@ namespace VallaLio.Business.Membership.Service.UserManagement
         }
 
         /// <summary>
-        /// Calls DeactivateUser, the same operation as DeactivateUser above.
+        /// Clears the lock that DeactivateUser sets.
         /// </summary>
         public void ActivateUser(UserDto userInfo)
         {
-            new UserService(MembershipCtx).DeactivateUser(userInfo.Id);
+            new UserService(MembershipCtx).ActivateUser(userInfo.Id);
         }
 
         public UserDto ModifyUser(UserDto userDto)

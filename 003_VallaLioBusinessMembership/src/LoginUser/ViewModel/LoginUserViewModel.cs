@@ -212,9 +212,9 @@ namespace VallaLio.Business.Membership.LoginUser.ViewModel
 			}
 			catch (BusinessRulesException ex)
 			{
-				// A report entry coded InvalidUser, in any letter case, means the user does not
+				// A report entry coded InvalidUserName, in any letter case, means the user does not
 				// exist. This path sets no error message.
-				var userNotFound = ex.Report.FirstOrDefault(r => r.Code.Equals("InvalidUser", StringComparison.InvariantCultureIgnoreCase));
+				var userNotFound = ex.Report.FirstOrDefault(r => r.Code.Equals("InvalidUserName", StringComparison.InvariantCultureIgnoreCase));
 				if (userNotFound != null)
 				{
 					loginTryCount = 0;

@@ -102,7 +102,7 @@ namespace VallaLio.Business.Membership.RegisterUser.Dpo
             }
             set
             {
-                SetProperty(ref uidCode, value, MemberHelper.Name(() => uidCode));
+                SetProperty(ref uidCode, value, MemberHelper.Name(() => UidCode));
             }
         }
 
@@ -115,7 +115,7 @@ namespace VallaLio.Business.Membership.RegisterUser.Dpo
             }
             set
             {
-                SetProperty(ref uidSerie, value, MemberHelper.Name(() => uidSerie));
+                SetProperty(ref uidSerie, value, MemberHelper.Name(() => UidSerie));
             }
         }
 

@@ -58,7 +58,7 @@ namespace VallaLio.Business.Membership.Service.UserManagement
         /// </summary>
         /// <param name="userName">Nombre de usuario.</param>
         /// <returns>Información del usuario.</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetUserByUserName")]
         UserDto GetUser(string userName);
 
         /// <summary>

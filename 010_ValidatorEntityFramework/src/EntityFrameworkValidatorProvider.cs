@@ -1,0 +1,12 @@
+namespace Validator.EntityFramework
+{
+    using VallaLio.Seed.Validator;
+
+    public class EntityFrameworkValidatorProvider : IEntityValidatorProvider
+    {
+        public IEntityValidator Create()
+        {
+            return new EntityFrameworkValidator();
+        }
+    }
+}
