@@ -31,6 +31,8 @@ namespace VallaLio.Business.Membership.Host
         static ServiceHost Open<TContract>(Type serviceType, string address)
         {
             var host = new ServiceHost(serviceType);
+            // BasicHttpBinding has no session: one instance, and so one unit of work, per call.
+            host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
             host.AddServiceEndpoint(typeof(TContract), new BasicHttpBinding(), address);
             host.Description.Behaviors.Add(new ContainerBehavior<TContract>());
             host.Open();

@@ -8,6 +8,8 @@ using VallaLio.Business.Membership.Service.BaseDto;
 using VallaLio.Business.Membership.Service.UserAccess;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.NLayer.ExceptionHandling;
+using Unity;
+using Unity.Lifetime;
 using Xunit;
 
 namespace VallaLio.Membership.Tests
@@ -67,6 +69,69 @@ namespace VallaLio.Membership.Tests
 
             var duplicate = Assert.Throws<FaultException<BusinessRulesFaultDetail>>(() => management.AddUser(user));
             Assert.Contains(duplicate.Detail.Report, item => item.Code == "DuplicateLogin");
+        }
+    }
+
+    /// <summary>
+    /// WcfInstanceLifeTimeManager keeps one value per WCF instance and disposes it when the instance closes.
+    /// </summary>
+    public class WcfInstanceLifetimeTests
+    {
+        public class Probe : IDisposable
+        {
+            public bool Disposed;
+
+            public void Dispose()
+            {
+                Disposed = true;
+            }
+        }
+
+        [ServiceContract]
+        public interface IProbeService
+        {
+            [OperationContract]
+            bool SameProbeWithinTheCall();
+        }
+
+        static readonly IUnityContainer Container = new UnityContainer();
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<InstanceContext, Probe> Probes = new System.Collections.Concurrent.ConcurrentDictionary<InstanceContext, Probe>();
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+        public class ProbeService : IProbeService
+        {
+            public bool SameProbeWithinTheCall()
+            {
+                var probe = Probes[OperationContext.Current.InstanceContext] = Container.Resolve<Probe>();
+                return ReferenceEquals(probe, Container.Resolve<Probe>());
+            }
+        }
+
+        [Fact]
+        public void OneValuePerInstanceDisposedWhenTheInstanceCloses()
+        {
+            var manager = (ITypeLifetimeManager)Activator.CreateInstance(
+                Type.GetType("VallaLio.Seed.Dependency.Unity.WcfInstanceLifeTimeManager, VallaLio.Seed.Dependency.Unity"), true);
+            Container.RegisterType<Probe>(manager);
+            var host = new ServiceHost(typeof(ProbeService));
+            host.AddServiceEndpoint(typeof(IProbeService), new BasicHttpBinding(), "http://127.0.0.1:8739/Probe");
+            host.Open();
+            try
+            {
+                var channel = new ChannelFactory<IProbeService>(new BasicHttpBinding(), "http://127.0.0.1:8739/Probe").CreateChannel();
+                Assert.True(channel.SameProbeWithinTheCall());
+                Assert.True(channel.SameProbeWithinTheCall());
+            }
+            finally
+            {
+                host.Close();
+            }
+
+            Assert.Equal(2, Probes.Values.Distinct().Count());
+            // Mono leaves a per-call instance open after the call, so the test closes it.
+            foreach (var instance in Probes.Keys)
+                instance.Close();
+            Assert.All(Probes.Values, probe => Assert.True(probe.Disposed));
         }
     }
 }
