@@ -9,6 +9,7 @@ using System.ServiceModel.Dispatcher;
 using VallaLio.Business.Membership.Service.UserAccess;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.Dependency;
+using VallaLio.Seed.ExceptionHandling;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 
 namespace VallaLio.Business.Membership.Host
@@ -74,19 +75,21 @@ namespace VallaLio.Business.Membership.Host
             }
 
             /// <summary>
-            /// A broken business rule reaches the client as a fault coded by its first rule, with every
-            /// message as its reason and, where the operation declares it, every message and code as its detail.
+            /// A coded refusal (any AppException) reaches the client as a fault with its code and its message as
+            /// the reason; a broken business rule is coded by its first rule and, where the operation declares
+            /// it, carries every message and code as its detail.
             /// </summary>
             public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
             {
-                var rules = error as BusinessRulesException;
-                if (rules == null)
+                var refusal = error as AppException;
+                if (refusal == null)
                     return;
 
                 // The detail goes only where the operation declares it; a client cannot read an undeclared one.
-                var reason = new FaultReason(rules.Message);
-                var code = new FaultCode(rules.Code ?? "BusinessRules");
-                var faultException = Declares(OperationContext.Current.IncomingMessageHeaders.Action)
+                var rules = error as BusinessRulesException;
+                var reason = new FaultReason(refusal.Message);
+                var code = new FaultCode(refusal.Code ?? error.GetType().Name);
+                var faultException = rules != null && Declares(OperationContext.Current.IncomingMessageHeaders.Action)
                     ? new FaultException<BusinessRulesFaultDetail>(new BusinessRulesFaultDetail { Report = rules.Report.ToList() }, reason, code)
                     : new FaultException(reason, code);
                 fault = Message.CreateMessage(version, faultException.CreateMessageFault(), faultException.Action);
@@ -102,7 +105,7 @@ namespace VallaLio.Business.Membership.Host
 
             public bool HandleError(Exception error)
             {
-                return error is BusinessRulesException;
+                return error is AppException;
             }
         }
     }

@@ -69,6 +69,9 @@ namespace VallaLio.Membership.Tests
 
             var duplicate = Assert.Throws<FaultException<BusinessRulesFaultDetail>>(() => management.AddUser(user));
             Assert.Contains(duplicate.Detail.Report, item => item.Code == "DuplicateLogin");
+
+            var refused = Assert.ThrowsAny<FaultException>(() => management.AddRole(new RoleDto { Code = "Host.Role", Name = "Role", AppCode = "Nope.App" }));
+            Assert.Equal("InvalidApplication", refused.Code.Name);
         }
     }
 
