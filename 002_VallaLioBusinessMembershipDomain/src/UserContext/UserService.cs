@@ -39,7 +39,6 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         /// </summary>
         private IDataView<User, Guid> User { get { return context.GetView<User, Guid>(); } }
         private IDataView<AuthMethodValue, int> AuthMethodValue { get { return context.GetView<AuthMethodValue, int>(); } }
-        private IDataView<Role, int> Role { get { return context.GetView<Role, int>(); } }
         private IDataView<UserAttributeValue, int> UserAttributeValue { get { return context.GetView<UserAttributeValue, int>(); } }
 
         public User LoginUser(string appCode, ICollection< AuthAttributeDto> authAttributeInfo)
