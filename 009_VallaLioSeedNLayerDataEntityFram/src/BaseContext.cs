@@ -114,6 +114,10 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
                 {
                     saveFailed = true;
 
+                    // A row deleted meanwhile has no database values: the conflict is reported.
+                    if (ex.Entries.Any(entry => entry.GetDatabaseValues() == null))
+                        throw;
+
                     // Update original values from the database 
                     ex.Entries.ToList().ForEach(entry =>
                                                 entry.OriginalValues.SetValues(entry.GetDatabaseValues()));

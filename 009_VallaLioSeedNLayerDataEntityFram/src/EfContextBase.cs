@@ -92,7 +92,8 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         /// <summary>
         /// Concurrency conflicts are resolved by taking database values as the new originals and
         /// saving again, so the client's current values win. The loop has no limit and repeats
-        /// while conflicts keep occurring.
+        /// while conflicts keep occurring. A row deleted meanwhile has no database values, so that
+        /// conflict is reported as a BusinessRulesException.
         /// </summary>
         public void ApplyChanges(bool rollbackIfFail = false)
         {
@@ -109,6 +110,8 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
                     catch (DbUpdateConcurrencyException ex)
                     {
                         retry = true;
+                        if (ex.Entries.Any(entry => entry.GetDatabaseValues() == null))
+                            throw;
                         // Setting original values to the database values makes the next save's
                         // concurrency check match the current row.
                         ex.Entries.ToList()

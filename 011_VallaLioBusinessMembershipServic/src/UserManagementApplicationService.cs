@@ -42,9 +42,7 @@ namespace VallaLio.Business.Membership.Service
             var dataContext = ServiceHelper.CreateDataContext();
             var userService = new UserService(dataContext);
 
-            // This calls DeactivateUser, not an activate operation, so ActivateUser and
-            // DeactivateUser have the same effect.
-            userService.DeactivateUser(user.Id);
+            userService.ActivateUser(user.Id);
         }
 
         public UserInfo ModifyUser(UserInfo userInfo)

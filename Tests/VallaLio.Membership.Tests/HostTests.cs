@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using VallaLio.Business.Membership.Code;
 using VallaLio.Business.Membership.Service.BaseDto;
 using VallaLio.Business.Membership.Service.UserAccess;
@@ -72,6 +73,9 @@ namespace VallaLio.Membership.Tests
 
             var refused = Assert.ThrowsAny<FaultException>(() => management.AddRole(new RoleDto { Code = "Host.Role", Name = "Role", AppCode = "Nope.App" }));
             Assert.Equal("InvalidApplication", refused.Code.Name);
+
+            var older = ContractDescription.GetContract(typeof(VallaLio.Business.Membership.Service.IUserManagementApplicationService));
+            Assert.Contains(older.Operations, o => o.Name == "GetUserByMember");
         }
     }
 

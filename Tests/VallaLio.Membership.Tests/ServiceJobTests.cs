@@ -128,6 +128,8 @@ namespace VallaLio.Membership.Tests
             Assert.Equal(ana, management.GetUser(user.Id).UserName);
             Assert.Equal(user.Id, management.GetUser(ana).Id);
             Assert.Equal(user.Id, management.GetUser(Login(ana, "secreto")).Id);
+            Assert.Null(management.GetUser(Login(ana, "otra")));
+            Assert.Equal("AuthMethodUninformed", Fails(() => management.GetUser(new List<AuthAttributeDto>())));
             Assert.True(management.ApproveUser(user.Id).IsActive);
             Assert.Equal("UserIsApproved", Fails(() => management.ApproveUser(user.Id)));
             var member = management.GetMember("Dni", ana);
@@ -144,6 +146,7 @@ namespace VallaLio.Membership.Tests
             Assert.Null(management.GetUser(ana));
             Assert.Equal(new[] { global, admin, oper }, management.GetUser(other.Id).Roles);
             Assert.Equal(new[] { admin, oper }, management.QueryRole(app).Select(r => r.Code));
+            Assert.Equal("User don't exists.", Assert.Throws<ArgumentException>(() => management.DeleteUser(user.Id)).Message);
         }
 
         [Fact]

@@ -244,6 +244,8 @@ namespace VallaLio.Membership.Tests
 
             Assert.True(vm.IsAuthenticated);
             Assert.Null(vm.ErrorMessage);
+            vm.LogedUser = null;
+            Assert.False(vm.IsAuthenticated);
         }
     }
 }

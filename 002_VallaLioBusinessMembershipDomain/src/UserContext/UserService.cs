@@ -107,10 +107,10 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 
             try
             {
-                // Any failure during authentication yields null instead of an exception.
+                // Refused credentials yield null instead of an exception; other failures reach the caller.
                 return useraID.AuthUser(authAttributeMethodDto) as User;
             }
-            catch (Exception)
+            catch (BusinessRulesException)
             {
                 return null;
             }
@@ -326,6 +326,8 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             Role ro;
 
             var user = this.User.Get(userId);
+            if (user == null)
+                throw new ArgumentException("User don't exists.");
 
             // Each collection is copied with ToList because removing entities can change the
             // navigation collection during the loop.

@@ -18,15 +18,15 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
 
         public static string DropIndex(string table, string fields)
         {
-            return string.Format("IF EXISTS(SELECT * FROM sys.indexes WHERE object_id = object_id('{1}') AND NAME ='{0}') DROP INDEX {0} ON [{1}];", GetIndexName(table, fields), table);
+            return string.Format("IF EXISTS(SELECT * FROM sys.indexes WHERE object_id = object_id('{1}') AND NAME ='{0}') DROP INDEX {0} ON [{1}];", GetIndexName(table, fields.Replace(",", "_")), table);
         }
 
         public static string DropAllIndexes(string prefix = PrefixIndex)
         {
-            return string.Format("DECLARE @qry NVARCHAR(4000);" +
+            return string.Format("DECLARE @qry NVARCHAR(MAX);" +
                                  string.Format(" SELECT @qry = (SELECT 'DROP INDEX ['+s.name+'].['+o.name+'].['+i.name+'];' FROM sys.indexes i " +
                                                "JOIN sys.objects o ON (i.object_id = o.object_id) JOIN sys.schemas s ON (o.schema_id = s.schema_id) " +
-                                               "WHERE (i.name LIKE '{0}%') AND (o.type <> 'S') AND (is_primary_key <> 1) AND (index_id > 0) AND (s.name <> 'sys')", prefix) +
+                                               "WHERE (i.name LIKE '{0}%') AND (o.type <> 'S') AND (is_primary_key <> 1) AND (index_id > 0) AND (s.name <> 'sys')", prefix.Replace("_", "[_]")) +
                                  " FOR xml path('')); EXEC sp_executesql @qry");
         }
 

@@ -73,7 +73,7 @@ namespace VallaLio.Business.Membership.Service
 		/// <param name="appCode">Aplicación donde buscar</param>
 		/// <param name="authMethodData">Método de autenticidad</param>
 		/// <returns></returns>
-		[OperationContract]
+		[OperationContract(Name = "GetUserByAuthMethod")]
 		UserInfo GetUser(string appCode, AuthMethodData authMethodData);
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace VallaLio.Business.Membership.Service
 		/// <param name="appCode">Aplicación donde buscar</param>
 		/// <param name="memberId">Miembro</param>
 		/// <returns></returns>
-		[OperationContract]
+		[OperationContract(Name = "GetUserByMember")]
 		UserInfo GetUser(string appCode, Guid memberId);
 
 		/// <summary>

@@ -24,7 +24,7 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
 
         public static string DropIndex(string table, string fields)
         {
-            string indexName = GetIndexName(table, fields);
+            string indexName = GetIndexName(table, fields.Replace(",", "_"));
             string sql = string.Format(
 @"IF EXISTS(SELECT * FROM sys.indexes WHERE object_id = object_id('{1}') AND NAME ='{0}') DROP INDEX {0} ON {1};",
                 indexName, table);
@@ -34,14 +34,15 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
         /// <summary>
         /// Builds one batch of DROP INDEX statements from all matching non-primary-key indexes
         /// outside system objects, joined through FOR XML PATH, then executes it. The batch is held
-        /// in NVARCHAR(4000), so a very long list is cut off.
+        /// in NVARCHAR(MAX), so a long list is kept whole; the prefix's underscores match only
+        /// themselves.
         /// </summary>
         public static string DropAllIndexes(string prefix = PrefixIndex)
         {
             string query =
-                @"DECLARE @qry NVARCHAR(4000);" +
+                @"DECLARE @qry NVARCHAR(MAX);" +
                 string.Format(
-                @" SELECT @qry = (SELECT 'DROP INDEX ['+s.name+'].['+o.name+'].['+i.name+'];' FROM sys.indexes i JOIN sys.objects o ON (i.object_id = o.object_id) JOIN sys.schemas s ON (o.schema_id = s.schema_id) WHERE (i.name LIKE '{0}%') AND (o.type <> 'S') AND (is_primary_key <> 1) AND (index_id > 0) AND (s.name <> 'sys')", prefix) +
+                @" SELECT @qry = (SELECT 'DROP INDEX ['+s.name+'].['+o.name+'].['+i.name+'];' FROM sys.indexes i JOIN sys.objects o ON (i.object_id = o.object_id) JOIN sys.schemas s ON (o.schema_id = s.schema_id) WHERE (i.name LIKE '{0}%') AND (o.type <> 'S') AND (is_primary_key <> 1) AND (index_id > 0) AND (s.name <> 'sys')", prefix.Replace("_", "[_]")) +
                 @" FOR xml path('')); EXEC sp_executesql @qry";
 
             return query;

@@ -93,9 +93,8 @@ namespace VallaLio.Business.Membership.Service.Helper
         private static void AssignAuthMethods(Member member, UserInfo userInfo)
         {
 
-            // Distinct here is case-sensitive, but the filter below ignores case. So codes "Pwd"
-            // and "PWD" would each produce an entry holding the values of both.
-            foreach (var methodCode in member.AuthValues.Select(av => av.Attribute.Method.Code).Distinct())
+            // Distinct ignores case like the filter below, so codes "Pwd" and "PWD" give one entry.
+            foreach (var methodCode in member.AuthValues.Select(av => av.Attribute.Method.Code).Distinct(StringComparer.CurrentCultureIgnoreCase))
             {
                 userInfo.AuthMethods.Add(new AuthMethodData
                 {

@@ -79,9 +79,9 @@ namespace VallaLio.Business.Membership.Service.UserAccess
         private static void AssignAuthMethods(Member member, UserDto userDto)
         {
             var existingAuthMethod = new List<AuthMethodDto>(userDto.AuthMethods);
-            // Codes are deduplicated exactly, but grouping below ignores case, so "Pwd" and "PWD"
-            // each become an entry holding the values of both.
-            var authMethodCodes = member.AuthValues.Select(av => av.AuthMethodCode).Distinct();
+            // Codes are deduplicated ignoring case like the grouping below, so "Pwd" and "PWD"
+            // become one entry.
+            var authMethodCodes = member.AuthValues.Select(av => av.AuthMethodCode).Distinct(StringComparer.CurrentCultureIgnoreCase);
             foreach (var methodCode in authMethodCodes)
             {
                 existingAuthMethod.Add(new AuthMethodDto

@@ -102,9 +102,9 @@ namespace VallaLio.Business.Membership.Service.UserManagement
         private static void AssignAuthMethods(Member member, UserDto userDto)
         {
             var existingAuthMethod = new List<AuthMethodDto>(userDto.AuthMethods);
-            // Distinct here is exact while the Where below ignores case under the current culture,
-            // so codes differing only in case produce separate entries with the same data.
-            var authMethodCodes = member.AuthValues.Select(av => av.AuthMethodCode).Distinct();
+            // Distinct ignores case under the current culture like the Where below, so codes
+            // differing only in case produce one entry.
+            var authMethodCodes = member.AuthValues.Select(av => av.AuthMethodCode).Distinct(StringComparer.CurrentCultureIgnoreCase);
             foreach (var methodCode in authMethodCodes)
             {
                 existingAuthMethod.Add(new AuthMethodDto

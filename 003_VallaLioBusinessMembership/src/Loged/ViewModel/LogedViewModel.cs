@@ -32,9 +32,8 @@ namespace VallaLio.Business.Membership.Loged.ViewModel
 			set
 			{
 				SetProperty(ref logedUser, value, MemberHelper.Name(() => LogedUser));
-				// Assigning any user, null included, marks the state authenticated. Nothing here
-				// sets it back to false.
-				IsAuthenticated = true;
+				// Assigning a user marks the state authenticated; clearing it to null sets it back.
+				IsAuthenticated = value != null;
 			}
 		}
 
