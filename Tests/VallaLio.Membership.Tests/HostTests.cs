@@ -28,7 +28,7 @@ namespace VallaLio.Membership.Tests
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "VallaLio.Membership.slnx")))
                 root = Path.GetDirectoryName(root);
-            var exe = Path.Combine(root, "016_VallaLioBusinessMembershipHost", "src", "bin", "Debug", "net48", "VallaLio.Business.Membership.Host.exe");
+            var exe = Path.Combine(root, "src", "VallaLio.Business.Membership.Host", "bin", "Debug", "net48", "VallaLio.Business.Membership.Host.exe");
             host = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
             var line = host.StandardOutput.ReadLine();
             Assert.True(line != null && line.StartsWith("Listening at"), line);
