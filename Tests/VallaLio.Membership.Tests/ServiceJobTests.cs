@@ -12,7 +12,7 @@ using Xunit;
 namespace VallaLio.Membership.Tests
 {
     /// <summary>
-    /// The service jobs of issue 4 through the configured services; each test has an application of its own
+    /// The service jobs through the configured services; each test has an application of its own
     /// with two roles, and a global role.
     /// </summary>
     public class ServiceJobTests

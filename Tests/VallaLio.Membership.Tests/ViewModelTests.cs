@@ -16,7 +16,7 @@ using Xunit;
 namespace VallaLio.Membership.Tests
 {
     /// <summary>
-    /// The 003 view models over the configured services and the in-memory stand-in, as a new user would use them.
+    /// The controls' view models over the configured services and the in-memory stand-in, as a new user would use them.
     /// </summary>
     public class ViewModelTests
     {
