@@ -32,7 +32,7 @@ namespace VallaLio.Seed.Dependency.Unity
 
 		public void CleanUp(object sender, EventArgs e)
 		{
-			foreach (object item in items.Select(item => item.Value))
+			foreach (object item in items.Select(entry => entry.Value))
 			{
 				var disposable = item as IDisposable;
 				if (disposable != null)

@@ -150,10 +150,9 @@ namespace VallaLio.Seed.NLayer.Domain
         /// </summary>
         IEnumerable<TEntity> Query(int pageIndex, int pageSize, IOrderByExpression<TEntity>[] orderBy, Expression<Func<TEntity, bool>> whereExpression);
         /// <summary>
-        /// Paged query that filters with a specification; the parameter keeps the name
-        /// whereExpression even though its type is a specification.
+        /// Paged query that filters with a specification before the page is taken.
         /// </summary>
-        IEnumerable<TEntity> Query(int pageIndex, int pageSize, IOrderByExpression<TEntity>[] orderBy, ISpecification<TEntity> whereExpression);
+        IEnumerable<TEntity> Query(int pageIndex, int pageSize, IOrderByExpression<TEntity>[] orderBy, ISpecification<TEntity> specification);
         
         /// <summary>
         /// Applies pending changes from the repository itself, as opposed to Commit on Context;

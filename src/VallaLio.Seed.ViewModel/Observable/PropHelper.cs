@@ -9,10 +9,10 @@ namespace VallaLio.Seed.ViewModel.Observable
     {
         public static string Name<T>(Expression<System.Func<T>> expression)
         {
-            LambdaExpression unaryE=expression;
+            LambdaExpression lambda=expression;
             // A value-type property boxed to object arrives wrapped in a Convert UnaryExpression,
             // so unwrap its Operand; a body that is no member access throws InvalidCastException.
-            var member=unaryE.Body as UnaryExpression != null ? (MemberExpression)((UnaryExpression)unaryE.Body).Operand : (MemberExpression)unaryE.Body;
+            var member=lambda.Body as UnaryExpression != null ? (MemberExpression)((UnaryExpression)lambda.Body).Operand : (MemberExpression)lambda.Body;
             return member.Member.Name;
         }
     }
