@@ -159,9 +159,9 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         public void CreateIndex<TModel>(Expression<Func<TModel, object>> expression, bool unique = false)
         {
             string table = typeof(TModel).Name;
-            string parameterName = MemberHelper.Name(expression);
+            string field = MemberHelper.Name(expression);
 
-            CreateIndex(parameterName, table, unique);
+            CreateIndex(field, table, unique);
         }
 
         public void CreateIndex<TModel>(String[] fields, bool unique = false)

@@ -183,10 +183,8 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
 
             // The filter, ordering, Skip and Take are composed into a single query. Nothing runs
             // until the result is enumerated, so the context must still be open at that point.
-            var result =
+            return
                 OrderByGenerator.Apply(this.GetSet().Where(specification != null ? specification.SatisfiedBy() : x => true), orderBy).Skip(SkipTo(pageIndex, pageSize)).Take(pageSize);
-
-            return result;
         }
 
         /// <summary>
@@ -228,12 +226,10 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
             if (orderBy == null || orderBy.Length == 0)
                 throw new Exception(Messages.OrderByCantBeNull);
 
-            var result =
+            return
                 OrderByGenerator.Apply<TEntity>(this.GetSet().Where(whereExpression != null ? whereExpression : x => true), orderBy)
                     .Skip(SkipTo(pageIndex, pageSize))
                     .Take(pageSize);
-
-            return result;
         }
 
         public virtual void Merge(TEntity persisted, TEntity current)
@@ -268,11 +264,11 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         /// <summary>
         /// Recupera o número de registros à pular na paginação
         /// </summary>
-        private static int SkipTo(int pageIndex, int pageCount)
+        private static int SkipTo(int pageIndex, int pageSize)
         {
             // Page index is 1-based: page 3 with 10 rows per page skips 10 * (3 - 1) = 20 rows.
             // Page 1 skips nothing.
-            return pageCount * (pageIndex - 1);
+            return pageSize * (pageIndex - 1);
         }
 
         #endregion

@@ -25,10 +25,9 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
         public static string DropIndex(string table, string fields)
         {
             string indexName = GetIndexName(table, fields.Replace(",", "_"));
-            string sql = string.Format(
+            return string.Format(
 @"IF EXISTS(SELECT * FROM sys.indexes WHERE object_id = object_id('{1}') AND NAME ='{0}') DROP INDEX {0} ON {1};",
                 indexName, table);
-            return sql;
         }
 
         /// <summary>
@@ -39,13 +38,11 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework.Helper
         /// </summary>
         public static string DropAllIndexes(string prefix = PrefixIndex)
         {
-            string query =
+            return
                 @"DECLARE @qry NVARCHAR(MAX);" +
                 string.Format(
                 @" SELECT @qry = (SELECT 'DROP INDEX ['+s.name+'].['+o.name+'].['+i.name+'];' FROM sys.indexes i JOIN sys.objects o ON (i.object_id = o.object_id) JOIN sys.schemas s ON (o.schema_id = s.schema_id) WHERE (i.name LIKE '{0}%') AND (o.type <> 'S') AND (is_primary_key <> 1) AND (index_id > 0) AND (s.name <> 'sys')", prefix.Replace("_", "[_]")) +
                 @" FOR xml path('')); EXEC sp_executesql @qry";
-
-            return query;
         }
 
         public static string GetIndexName(string table, string fields)

@@ -84,39 +84,39 @@ namespace VallaLio.Business.Membership.Data.Context
             // Both columns share this index name so EF builds one composite unique index; the
             // order numbers 1 and 2 set the column order, and uniqueness applies to the pair, not
             // to each column alone.
-            var iditx = GetIndexName<Member>(x => new { x.UidCode, x.UidSerie });
+            var indexName = GetIndexName<Member>(x => new { x.UidCode, x.UidSerie });
             modelBuilder.Entity<Member>().Property(e => e.UidCode).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 1) { IsUnique = true }));
+                            new IndexAnnotation(new IndexAttribute(indexName, 1) { IsUnique = true }));
 
             modelBuilder.Entity<Member>().Property(e => e.UidSerie).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 2) { IsUnique = true }));
+                            new IndexAnnotation(new IndexAttribute(indexName, 2) { IsUnique = true }));
 
 
             // No IsUnique here, so a member can hold several values for the same attribute code;
             // the index only speeds lookups by member, then by code.
-            iditx = GetIndexName<MemberAttributeValue>(x => new { x.MemberId, x.AttributeCode });
+            indexName = GetIndexName<MemberAttributeValue>(x => new { x.MemberId, x.AttributeCode });
             modelBuilder.Entity<MemberAttributeValue>().Property(e => e.MemberId).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 1)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 1)));
             modelBuilder.Entity<MemberAttributeValue>().Property(e => e.AttributeCode).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 2)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 2)));
 
-            iditx = GetIndexName<UserAttributeValue>(x => new { x.UserId, x.AttributeCode });
+            indexName = GetIndexName<UserAttributeValue>(x => new { x.UserId, x.AttributeCode });
             modelBuilder.Entity<UserAttributeValue>().Property(e => e.UserId).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 1)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 1)));
             modelBuilder.Entity<UserAttributeValue>().Property(e => e.AttributeCode).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 2)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 2)));
 
             // The four columns form one non-unique index in this order, so queries filtering by
             // UserId alone or by a leading prefix of these columns can use it.
-            iditx = GetIndexName<AuthMethodValue>(x => new { x.UserId, x.AuthMethodCode, x.AttributeCode, x.Value });
+            indexName = GetIndexName<AuthMethodValue>(x => new { x.UserId, x.AuthMethodCode, x.AttributeCode, x.Value });
             modelBuilder.Entity<AuthMethodValue>().Property(e => e.UserId).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 1 )));
+                            new IndexAnnotation(new IndexAttribute(indexName, 1 )));
             modelBuilder.Entity<AuthMethodValue>().Property(e => e.AuthMethodCode).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 2 )));
+                            new IndexAnnotation(new IndexAttribute(indexName, 2 )));
             modelBuilder.Entity<AuthMethodValue>().Property(e => e.AttributeCode).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 3)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 3)));
             modelBuilder.Entity<AuthMethodValue>().Property(e => e.Value).HasColumnAnnotation("Index",
-                            new IndexAnnotation(new IndexAttribute(iditx, 4)));
+                            new IndexAnnotation(new IndexAttribute(indexName, 4)));
 
 
             // An IndexAttribute without a name gets a default name from EF; duplicate user names
