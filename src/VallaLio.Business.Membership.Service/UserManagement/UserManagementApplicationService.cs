@@ -18,22 +18,22 @@ namespace VallaLio.Business.Membership.Service.UserManagement
         /// </summary>
         public IDataContext MembershipCtx { get; set; }
 
-        public UserDto AddUser(UserDto userInfo)
+        public UserDto AddUser(UserDto userDto)
         {
-            return ServiceHelper.UserToDto(new UserService(MembershipCtx).AddUser(userInfo));
+            return ServiceHelper.UserToDto(new UserService(MembershipCtx).AddUser(userDto));
         }
 
-        public void DeactivateUser(UserDto userInfo)
+        public void DeactivateUser(UserDto user)
         {
-            new UserService(MembershipCtx).DeactivateUser(userInfo.Id);
+            new UserService(MembershipCtx).DeactivateUser(user.Id);
         }
 
         /// <summary>
         /// Clears the lock that DeactivateUser sets.
         /// </summary>
-        public void ActivateUser(UserDto userInfo)
+        public void ActivateUser(UserDto user)
         {
-            new UserService(MembershipCtx).ActivateUser(userInfo.Id);
+            new UserService(MembershipCtx).ActivateUser(user.Id);
         }
 
         public UserDto ModifyUser(UserDto userDto)

@@ -12,9 +12,7 @@ namespace VallaLio.Business.Membership.Helper
             // every stored value for mixed-case names stop matching. ToLower uses the current
             // culture.
             var normalizedUserName = userName.ToLower();
-            var cryptoKey = Crypto.GetCryptoKey(password, normalizedUserName);
-
-            return cryptoKey;
+            return Crypto.GetCryptoKey(password, normalizedUserName);
         }
 
         public static string GetCryptoKey(string privateKey)
@@ -25,8 +23,7 @@ namespace VallaLio.Business.Membership.Helper
 
         public static string GetCryptoKey(string privateKey, string publicKey)
         {
-            var cryptoKey = Crypto.GetCryptoKey(privateKey, publicKey);
-            return cryptoKey;
+            return Crypto.GetCryptoKey(privateKey, publicKey);
         }
     }
 }

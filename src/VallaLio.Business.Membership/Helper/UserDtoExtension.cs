@@ -80,16 +80,16 @@ namespace VallaLio.Business.Membership.Helper
 
         public static void SetAttributeValue(this UserDto userDto, string attributeCode, string value, bool applyToUser = true)
         {
-            var authAttributes = new List<AttributeValueDto>(userDto.Attributes);
+            var attributes = new List<AttributeValueDto>(userDto.Attributes);
             // Both code and ApplyToUser must match, so one code can hold one user-level and one
             // other value side by side.
-            var info = authAttributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (info1.ApplyToUser == applyToUser));
+            var info = attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (info1.ApplyToUser == applyToUser));
 
             if (info != null)
                 info.Value = value;
             else
             {
-                authAttributes.Add(new AttributeValueDto
+                attributes.Add(new AttributeValueDto
                 {
                     ApplyToUser = applyToUser,
                     AttributeCode = attributeCode,
@@ -97,7 +97,7 @@ namespace VallaLio.Business.Membership.Helper
                 });
             }
 
-            userDto.Attributes = authAttributes.ToArray();
+            userDto.Attributes = attributes.ToArray();
         }
 
         public static string GetUid(this UserDto userDto)
