@@ -110,8 +110,7 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
                 // instead the login attribute, compare the attribute-value with the user.
                 if (curUser != null && !curUser.Id.Equals(user.Id))
                 {
-                    var na = new InvalidItem("El login de usuario ya esta usado.", "DuplicateLogin");
-                    validErrors.Add(na);
+                    validErrors.Add(new InvalidItem("El login de usuario ya esta usado.", "DuplicateLogin"));
                 }
             }
 

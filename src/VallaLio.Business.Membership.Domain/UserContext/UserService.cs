@@ -103,12 +103,12 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         /// <returns>When user is valid return User, otherwise return null.</returns>
         public User GetUser(ICollection<AuthAttributeDto> authAttributeMethodDto)
         {
-            var useraID = new AuthMethodService(context);
+            var authService = new AuthMethodService(context);
 
             try
             {
                 // Refused credentials yield null instead of an exception; other failures reach the caller.
-                return useraID.AuthUser(authAttributeMethodDto) as User;
+                return authService.AuthUser(authAttributeMethodDto);
             }
             catch (BusinessRulesException)
             {
@@ -161,9 +161,9 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         {
             ValidateAppCode(appCode);
 
-            var authUser = new AuthMethodService(context);
+            var authService = new AuthMethodService(context);
 
-            return authUser.GetUser(authAttributeInfo);
+            return authService.GetUser(authAttributeInfo);
         }
 
         /// <summary>
@@ -188,41 +188,41 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 
         public void DeactivateUser(Guid id)
         {
-            var userr = GetUser(id);
-            if (userr == null)
+            var user = GetUser(id);
+            if (user == null)
                 throw new ArgumentException("User don't exists.");
 
-            userr.LockedOutDate = DateTimeOffset.UtcNow;
+            user.LockedOutDate = DateTimeOffset.UtcNow;
             context.ApplyChanges();
         }
 
         public void ActivateUser(Guid id)
         {
-            var userr = GetUser(id);
-            if (userr == null)
+            var user = GetUser(id);
+            if (user == null)
                 throw new ArgumentException("User don't exists.");
 
-            userr.LockedOutDate = null; 
+            user.LockedOutDate = null; 
             context.ApplyChanges();
         }
 
         public User ModifyUser(UserDto userDto)
         {
-            var userr = GetUser(userDto.Id);
+            var user = GetUser(userDto.Id);
 
-            if (userr == null)
+            if (user == null)
                 throw new ArgumentException("User don't exists.");
 
             var memberService = new MemberService(context);
             // Member values are applied before user values, and all changes are saved in one
             // ApplyChanges call.
-            memberService.ApplyMemberValue(userr.Member, userDto);
+            memberService.ApplyMemberValue(user.Member, userDto);
             
-            ApplyUserValues(userr, userDto);
+            ApplyUserValues(user, userDto);
 
             context.ApplyChanges();
 
-            return userr;
+            return user;
         }
 
         /// <summary>
@@ -289,9 +289,9 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             attributeValues.ToList().ForEach(
                 attrib =>
                     {
-                        var f = attributeInfoToApply.FirstOrDefault(attrInfo => attrInfo.AttributeCode.Equals(attrib.AttributeCode, StringComparison.InvariantCultureIgnoreCase));
-                        if (f != null)
-                            attrib.Value = f.Value;
+                        var attributeInfo = attributeInfoToApply.FirstOrDefault(attrInfo => attrInfo.AttributeCode.Equals(attrib.AttributeCode, StringComparison.InvariantCultureIgnoreCase));
+                        if (attributeInfo != null)
+                            attrib.Value = attributeInfo.Value;
                     });
 
             // New attribute values get only code and value; the user link comes from adding them
@@ -321,10 +321,6 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         /// </summary>
         public void DeleteUser(Guid userId)
         {
-            UserAttributeValue uav;
-            AuthMethodValue am;
-            Role ro;
-
             var user = this.User.Get(userId);
             if (user == null)
                 throw new ArgumentException("User don't exists.");
@@ -333,22 +329,19 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             // navigation collection during the loop.
             foreach (var value in user.AttributeValues.ToList())
             {
-                uav = value;
-                this.UserAttributeValue.Remove(uav);
+                this.UserAttributeValue.Remove(value);
             }
 
             foreach (var value in user.AuthValues.ToList())
             {
-                am = value;
-                AuthMethodValue.Remove(am);
+                AuthMethodValue.Remove(value);
             }
 
             // Only the user's links to its roles are removed here; the Role rows are shared
             // with other users and stay.
             foreach (var role in user.Roles.ToList())
             {
-                ro = role;
-                user.Roles.Remove(ro);
+                user.Roles.Remove(role);
             }
 
 

@@ -26,7 +26,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
 
         #region Attributes
 
-        private readonly IUserManagementApplicationService accessAplicationService;
+        private readonly IUserManagementApplicationService userManagementApplicationService;
        
         private UserDpo userToSave;
         private LoginUserDpo selectedUser;
@@ -235,7 +235,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
                 return;
             }
 
-            accessAplicationService = DiContainerFactory.RootContainer.Resolve<IUserManagementApplicationService>();
+            userManagementApplicationService = DiContainerFactory.RootContainer.Resolve<IUserManagementApplicationService>();
         }
 
         #endregion
@@ -263,7 +263,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
             // Stored role codes carry the application code as a prefix, which is stripped for
             // display. "VallaLio.Business.ApplicationTest.Admin" shows as "Admin", and
             // AddMemberUserExcecute adds the prefix back.
-            return new ObservableCollection<string>(accessAplicationService.QueryRole(AppCodeName, false).Select(s=> s.Code.Replace(AppCodeName+".",string.Empty)));
+            return new ObservableCollection<string>(userManagementApplicationService.QueryRole(AppCodeName, false).Select(s=> s.Code.Replace(AppCodeName+".",string.Empty)));
         }
 
         #region Private Functions
@@ -380,7 +380,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
 
                 // On success, subscribers are notified and the panel is hidden. A rule failure
                 // leaves the panel open with ErrorMessage set.
-                accessAplicationService.AddUser(userDto);
+                userManagementApplicationService.AddUser(userDto);
                 OnUserCreateSuccess(true);
                 IsVisibleMember = false;
 
@@ -442,7 +442,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
         private void GetMemberByUser()
         {
             // The existing member is looked up by its login/password attribute pair.
-            var user = accessAplicationService.GetUser(new[]
+            var user = userManagementApplicationService.GetUser(new[]
                 {
                     new AuthAttributeDto()
                     {

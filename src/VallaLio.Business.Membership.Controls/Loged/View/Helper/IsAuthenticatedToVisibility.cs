@@ -26,8 +26,8 @@ namespace VallaLio.Business.Membership.Loged.View.Helper
 				return true;
 			}
 
-			var v = (Visibility)value;
-			return (v == Visibility.Visible);
+			var visibility = (Visibility)value;
+			return (visibility == Visibility.Visible);
 		}
 	}
 }
