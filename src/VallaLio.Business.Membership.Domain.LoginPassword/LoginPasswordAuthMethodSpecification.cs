@@ -17,10 +17,9 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
         {
             // Matches a member when any auth value has the attribute code "LoginPassword.UserName"
             // and a value equal to userName under current-culture, case-insensitive comparison.
-            Specification<Member> memberSpecification = new DirectSpecification<Member>(m => m.AuthValues.
+            return new DirectSpecification<Member>(m => m.AuthValues.
                 FirstOrDefault(d => d.Attribute.Code.Equals("LoginPassword.UserName")
                 && d.Value.Equals(userName,StringComparison.CurrentCultureIgnoreCase))!=null);
-            return memberSpecification;
         }
 
     }

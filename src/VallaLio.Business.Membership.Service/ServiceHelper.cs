@@ -57,7 +57,7 @@ namespace VallaLio.Business.Membership.Service
 
         public static RoleDto RoleToDto(Role role)
         {
-            var retVal = new RoleDto
+            return new RoleDto
             {
                 Id = role.Id,
                 AppCode = role.Application==null ? null : role.Application.Code,
@@ -65,8 +65,6 @@ namespace VallaLio.Business.Membership.Service
                 Code = role.Code,
                 Name = role.Name
             };
-
-            return retVal;
         }
 
         /// <summary>

@@ -18,19 +18,17 @@ namespace VallaLio.Business.Membership.Domain.MemberContext
         public static ISpecification<Member> MemberByUidCodeSerie(string code, string serie)
         {
             // Code and serie are each compared ignoring case under the current culture.
-            var spec = new DirectSpecification<Member>(
+            return new DirectSpecification<Member>(
                 m => m.UidCode.Equals(code, StringComparison.CurrentCultureIgnoreCase) &&
                 m.UidSerie.Equals(serie, StringComparison.CurrentCultureIgnoreCase));
-            return spec;
         }
 
         public static ISpecification<Member> MemberByEmail(string email)
         {
             // E-mail match ignores case, so addresses differing only in letter case select the
             // same member.
-            var spec = new DirectSpecification<Member>(
+            return new DirectSpecification<Member>(
                 m => m.Email.Equals(email, StringComparison.CurrentCultureIgnoreCase));
-            return spec;
         }
     }
 }

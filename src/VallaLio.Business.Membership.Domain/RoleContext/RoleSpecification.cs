@@ -15,35 +15,30 @@ namespace VallaLio.Business.Membership.Domain.RoleContext
         {
             // Application codes match ignoring case under the current culture, so results can vary
             // with the thread culture.
-            Specification<Role> s = new DirectSpecification<Role>(r => r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase));
-            return s;
+            return new DirectSpecification<Role>(r => r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase));
         }
 
         public static ISpecification<Role> RolesByNoApplication()
         {
-            Specification<Role> s = new DirectSpecification<Role>(r => r.Application == null);
-            return s;
+            return new DirectSpecification<Role>(r => r.Application == null);
         }
 
         public static ISpecification<Role> RolesByApplicationAndGlobals(string appCode)
         {
             // A role without an application passes before its code is read, so this returns global
             // roles plus those of the given application.
-            Specification<Role> s = new DirectSpecification<Role>(r => (r.Application == null) || (r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase)));
-            return s;
+            return new DirectSpecification<Role>(r => (r.Application == null) || (r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase)));
         }
 
         public static ISpecification<Role> RoleByApplication(string roleCode, string appCode)
         {
-            Specification<Role> s = new DirectSpecification<Role>(r => r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase) && r.Code.Equals(roleCode, StringComparison.CurrentCultureIgnoreCase));
-            return s;
+            return new DirectSpecification<Role>(r => r.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase) && r.Code.Equals(roleCode, StringComparison.CurrentCultureIgnoreCase));
         }
 
         public static ISpecification<Role> RoleByNoApplication(string roleCode)
         {
             // Global roles are told apart only by role code, ignoring case.
-            Specification<Role> s = new DirectSpecification<Role>(r => r.Application == null && r.Code.Equals(roleCode, StringComparison.CurrentCultureIgnoreCase));
-            return s;
+            return new DirectSpecification<Role>(r => r.Application == null && r.Code.Equals(roleCode, StringComparison.CurrentCultureIgnoreCase));
         }
     }
 }

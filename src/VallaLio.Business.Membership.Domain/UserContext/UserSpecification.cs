@@ -12,10 +12,9 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         {
             // Both the application code, compared ignoring case, and the member id must match, so
             // a member has a separate user in each application.
-            var spec = new DirectSpecification<User>(
+            return new DirectSpecification<User>(
                 u => u.Application.Code.Equals(appCode, StringComparison.CurrentCultureIgnoreCase) &&
                 u.Member.Id == memberId);
-            return spec;
         }
     }
 }

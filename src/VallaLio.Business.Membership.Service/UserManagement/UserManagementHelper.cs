@@ -55,7 +55,7 @@ namespace VallaLio.Business.Membership.Service.UserManagement
         }
         public static RoleDto RoleToDto(Role role)
         {
-            var roleDto = new RoleDto
+            return new RoleDto
             {
                 AppCode = role.Application == null ? null : role.Application.Code,
                 Description = role.Description,
@@ -63,7 +63,6 @@ namespace VallaLio.Business.Membership.Service.UserManagement
                 Id = role.Id,
                 Name = role.Name,
             };
-            return roleDto;
         }
         #endregion
         #region Dto Member/UserInfoDto

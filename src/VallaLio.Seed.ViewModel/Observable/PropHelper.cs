@@ -9,10 +9,9 @@ namespace VallaLio.Seed.ViewModel.Observable
     {
         public static string Name<T>(Expression<System.Func<T>> expression)
         {
-            LambdaExpression lambda=expression;
             // A value-type property boxed to object arrives wrapped in a Convert UnaryExpression,
             // so unwrap its Operand; a body that is no member access throws InvalidCastException.
-            var member=lambda.Body as UnaryExpression != null ? (MemberExpression)((UnaryExpression)lambda.Body).Operand : (MemberExpression)lambda.Body;
+            var member=expression.Body as UnaryExpression != null ? (MemberExpression)((UnaryExpression)expression.Body).Operand : (MemberExpression)expression.Body;
             return member.Member.Name;
         }
     }
