@@ -28,19 +28,19 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
             var user = UserByUserName(login.Value, context);
             if (user == null) throw new BusinessRulesException("No existe el usuario.", "InvalidUserName");
 
-            var authAttribute =
+            var storedPass =
                 user.AuthValues.FirstOrDefault(
                     d => d.AttributeCode.Equals(CodeConst.AuthAttribute.CryptoPass.Code));
 
             // A user with no stored hash is rejected with the same message as a wrong password, so
             // the reply does not show which case applied.
-            if (authAttribute == null)
+            if (storedPass == null)
                 throw new BusinessRulesException("El password no es válido.", "InvalidPassword");
 
             // The hash is built from both the user name and the password, so the same password
             // under another login gives a different stored value.
             var cryptoPass = UserHelper.GetCryptoPass(login.Value, pass.Value);
-            if (!authAttribute.Value.Equals(cryptoPass))
+            if (!storedPass.Value.Equals(cryptoPass))
                 throw new BusinessRulesException("El password no es válido.", "InvalidPassword");
 
 
@@ -60,15 +60,15 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
             // If a password is sent, it is verified the same way as in AuthUser.
             if (pass != null)
             {
-                var authAttribute =
+                var storedPass =
                     user.AuthValues.FirstOrDefault(
                         d => d.AttributeCode.Equals(CodeConst.AuthAttribute.CryptoPass.Code));
 
-                if (authAttribute == null)
+                if (storedPass == null)
                     throw new BusinessRulesException("El password no es válido.", "InvalidPassword");
 
                 var cryptoPass = UserHelper.GetCryptoPass(login.Value, pass.Value);
-                if (!authAttribute.Value.Equals(cryptoPass))
+                if (!storedPass.Value.Equals(cryptoPass))
                     throw new BusinessRulesException("El password no es válido.", "InvalidPassword");
             }
 
@@ -82,49 +82,49 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
             AuthAttributeDto login, pass;
             ExtractParams(authAttributeData, out login, out pass);
 
-            var validErrors = new List<InvalidItem>();
+            var invalidItems = new List<InvalidItem>();
 
             if (login == null || string.IsNullOrWhiteSpace(login.Value))
-                validErrors.Add(new InvalidItem("El nombre de usuario no puede estar vacio.", "UserNameCantBeEmpty"));
+                invalidItems.Add(new InvalidItem("El nombre de usuario no puede estar vacio.", "UserNameCantBeEmpty"));
 
-            var authAttribute =
+            var storedPass =
                 user.AuthValues.FirstOrDefault(
                     r => r.AttributeCode.Equals(CodeConst.AuthAttribute.CryptoPass.Code));
 
             // An empty password is an error only when the user has no stored hash yet. On an
             // update the password may be left out to keep the current one.
             if ((pass == null || string.IsNullOrWhiteSpace(pass.Value))
-                && authAttribute == null)
-                validErrors.Add(new InvalidItem("El Password no puede estar vacio.", "PasswordCantBeEmpty"));
+                && storedPass == null)
+                invalidItems.Add(new InvalidItem("El Password no puede estar vacio.", "PasswordCantBeEmpty"));
 
             // The length check runs only when a value is supplied. A null value skips it and falls
             // under the empty check above.
             if (pass != null
                 && pass.Value != null
                 && pass.Value.Length < 4)
-                validErrors.Add(new InvalidItem("La longitud del Password no puede ser menor a 4 caracteres.", "PasswordTooShort"));
+                invalidItems.Add(new InvalidItem("La longitud del Password no puede ser menor a 4 caracteres.", "PasswordTooShort"));
 
             if (login != null)
             {
-                var curUser = UserByUserName(login.Value, context);
-                // instead the login attribute, compare the attribute-value with the user.
-                if (curUser != null && !curUser.Id.Equals(user.Id))
+                var loginOwner = UserByUserName(login.Value, context);
+                // A login held by another user is a duplicate; the user's own login is not.
+                if (loginOwner != null && !loginOwner.Id.Equals(user.Id))
                 {
-                    validErrors.Add(new InvalidItem("El login de usuario ya esta usado.", "DuplicateLogin"));
+                    invalidItems.Add(new InvalidItem("El login de usuario ya esta usado.", "DuplicateLogin"));
                 }
             }
 
             // All errors are collected and thrown together before anything is written, so a failed
             // call leaves the user's values unchanged.
-            if (validErrors.Any()) throw new BusinessRulesException(validErrors);
+            if (invalidItems.Any()) throw new BusinessRulesException(invalidItems);
 
             if (login == null) return;
 
 
-            var attribute = user.AuthValues.FirstOrDefault(av =>
+            var storedUserName = user.AuthValues.FirstOrDefault(av =>
                     av.AttributeCode.Equals(CodeConst.AuthAttribute.UserName.Code, StringComparison.InvariantCulture) &&
                     av.AuthMethodCode.Equals(CodeConst.AuthMethod.LoginPassword.Code, StringComparison.InvariantCulture));
-            if (attribute == null)
+            if (storedUserName == null)
                 user.AuthValues.Add(new AuthMethodValue
                 {
                     Value = login.Value,
@@ -132,13 +132,13 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
                     AuthMethodCode = CodeConst.AuthMethod.LoginPassword.Code
                 });
             else
-                attribute.Value = login.Value;
+                storedUserName.Value = login.Value;
 
             // Without a password only the user name is updated, and the stored hash is kept as it
             // is.
             if (pass == null) return;
 
-            if (authAttribute == null)
+            if (storedPass == null)
                 user.AuthValues.Add(new AuthMethodValue
                 {
                     Value = UserHelper.GetCryptoPass(login.Value, pass.Value),
@@ -146,7 +146,7 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
                     AuthMethodCode = CodeConst.AuthMethod.LoginPassword.Code
                 });
             else
-                authAttribute.Value = UserHelper.GetCryptoPass(login.Value, pass.Value);
+                storedPass.Value = UserHelper.GetCryptoPass(login.Value, pass.Value);
         }
 
         private static void ExtractParams(ICollection<AuthAttributeDto> authAttributeData, out AuthAttributeDto login,
@@ -176,8 +176,7 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
             // treat it as no duplicate.
             if (authValue == null) return null;
 
-            var userView = context.GetView<User, Guid>();
-            return userView.Query(r => r.Id == authValue.UserId).FirstOrDefault();
+            return context.GetView<User, Guid>().Query(r => r.Id == authValue.UserId).FirstOrDefault();
         }
 
 

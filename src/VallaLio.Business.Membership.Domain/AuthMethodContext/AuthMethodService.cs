@@ -45,13 +45,13 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
         {
             // A mixed set is split by method code so each group reaches its own plugin; two codes
             // give two plugin calls, in order of first appearance.
-            string[] authMethodArray = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
-            for (int i = 0; i < authMethodArray.Length; i++)
+            string[] authMethodCodes = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
+            for (int i = 0; i < authMethodCodes.Length; i++)
             {
-                var authMet = authMethodArray[i];
+                var authMethodCode = authMethodCodes[i];
                 // Every group holds exactly one code, so InstancePlugin accepts it; an empty
                 // collection makes no calls at all.
-                ApplyAuthMethod(authAttributeInfo.Where(r => r.AuthMethodCode.Equals(authMet)).ToArray(), user);
+                ApplyAuthMethod(authAttributeInfo.Where(r => r.AuthMethodCode.Equals(authMethodCode)).ToArray(), user);
             }
         }
 
@@ -65,18 +65,18 @@ namespace VallaLio.Business.Membership.Domain.AuthMethodContext
         {
             // Zero codes (empty input) or more than one code both throw here, so AuthUser and
             // GetUser need a single-method set.
-            var authMethodArray = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
-            if (authMethodArray.Count() != 1)
+            var authMethodCodes = authAttributeInfo.Select(r => r.AuthMethodCode).Distinct().ToArray();
+            if (authMethodCodes.Count() != 1)
             {
                 throw new Seed.NLayer.ExceptionHandling.OperativityException("Metodo de autenticación no informado.", "AuthMethodUninformed");
             }
             
-            // The method code is the registration key in the root container; an unknown code comes
-            // back null and is reported as not installed.
-            var authMethodPlugin = Seed.Dependency.DiContainerFactory.RootContainer.Resolve<IAuthMethodPluginService>(authMethodArray.First());
+            // The method code is the registration key in the root container, which refuses an unknown
+            // code (ConfigurationNotExists); a registration that resolves to null is reported as not installed.
+            var authMethodPlugin = Seed.Dependency.DiContainerFactory.RootContainer.Resolve<IAuthMethodPluginService>(authMethodCodes.First());
             if (authMethodPlugin == null)
             {
-                throw new Seed.NLayer.ExceptionHandling.OperativityException(string.Format("Plugin de autenticación: [{0}], no instalado.", authMethodArray.First()),
+                throw new Seed.NLayer.ExceptionHandling.OperativityException(string.Format("Plugin de autenticación: [{0}], no instalado.", authMethodCodes.First()),
                                                                              "AuthMethodIsNotInstaled");
             }
             return authMethodPlugin;

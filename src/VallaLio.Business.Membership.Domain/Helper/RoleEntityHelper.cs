@@ -13,13 +13,13 @@ namespace VallaLio.Business.Membership.Domain.Helper {
         /// current {G1,A1}, apply {G2}: G1 removed, G2 added, A1 kept.
         /// </summary>
         public static void ApplyRoles(ICollection<Role> roles, ICollection<Role> rolesScope, ICollection<String> rolesToApply) {
-            List<String> rolesToRemove = roles.Select(rol => rol.Code).
+            List<String> rolesToRemove = roles.Select(role => role.Code).
                                                Except(rolesToApply).
                                                Intersect(rolesScope.Select(role => role.Code)).
                                                ToList();
 
             List<String> rolesToAdd = rolesToApply.Intersect(rolesScope.Select(role => role.Code)).
-                                                   Except(roles.Select(rol => rol.Code)).
+                                                   Except(roles.Select(role => role.Code)).
                                                    ToList();
 
             rolesToRemove.ForEach(code => { roles.Remove(roles.FirstOrDefault(role => role.Code.Equals(code, StringComparison.InvariantCultureIgnoreCase))); });

@@ -90,8 +90,8 @@ namespace VallaLio.Business.Membership.Domain.MemberContext {
             // Only global roles are in scope, so application roles already on the member are never
             // added or removed here.
             RoleService roleService = new RoleService(context);
-            Role[] rolesSourceOfValues = roleService.GetRolesNoApp().ToArray();
-            RoleEntityHelper.ApplyRoles(member.Roles, rolesSourceOfValues, userInfo.Roles);
+            Role[] globalRoles = roleService.GetRolesNoApp().ToArray();
+            RoleEntityHelper.ApplyRoles(member.Roles, globalRoles, userInfo.Roles);
 
             // Attributes flagged ApplyToUser are left out; any existing value whose code is absent
             // from the remaining set is removed.

@@ -46,30 +46,30 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             ValidateAppCode(appCode);
 
             var authService = new AuthMethodService(context);
-            var userlog = authService.AuthUser(authAttributeInfo);
+            var user = authService.AuthUser(authAttributeInfo);
             // Reloads the authenticated user from the store before stamping the login date, so the
             // saved entity is the tracked copy.
-            userlog = context.GetView<User, Guid>().Reload(userlog, true);
-            userlog.LastLoginDate = DateTimeOffset.UtcNow;
+            user = context.GetView<User, Guid>().Reload(user, true);
+            user.LastLoginDate = DateTimeOffset.UtcNow;
             context.ApplyChanges();
-            return userlog;
+            return user;
         }
 
         public User NewUser(UserDto userInfo)
         {
-            Member appmember = null;
+            Member member = null;
             var memberService = new MemberService(context);
 
             // A member id is tried first; the UidCode and UidSerie pair is only a fallback when
             // the id is empty or not found.
             if (userInfo.MemberId != Guid.Empty)
             {
-                appmember = memberService.GetMember(userInfo.MemberId);
+                member = memberService.GetMember(userInfo.MemberId);
             }
 
-            if (appmember == null)
+            if (member == null)
             {
-                appmember = memberService.GetMember(userInfo.UidCode, userInfo.UidSerie);
+                member = memberService.GetMember(userInfo.UidCode, userInfo.UidSerie);
             }
 
             // All three collections are created here because ApplyUserValues adds to them
@@ -84,13 +84,13 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             user.GenerateNewIdentity();
 
             // No existing member matched, so a new member is created from the same DTO.
-            if (appmember == null)
+            if (member == null)
             {
                 user.MemberId = Guid.Empty;
-                appmember = memberService.NewMember(userInfo);
+                member = memberService.NewMember(userInfo);
             }
 
-            user.Member = appmember;
+            user.Member = member;
             // The user is returned unsaved; AddUser adds it and applies changes.
             ApplyUserValues(user, userInfo);
             return user;
@@ -99,16 +99,16 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         /// <summary>
         /// Get User by Authentication info.
         /// </summary>
-        /// <param name="authAttributeMethodDto">Information used formate [Attr.code|Value]</param>
+        /// <param name="authAttributeInfo">Information used formate [Attr.code|Value]</param>
         /// <returns>When user is valid return User, otherwise return null.</returns>
-        public User GetUser(ICollection<AuthAttributeDto> authAttributeMethodDto)
+        public User GetUser(ICollection<AuthAttributeDto> authAttributeInfo)
         {
             var authService = new AuthMethodService(context);
 
             try
             {
                 // Refused credentials yield null instead of an exception; other failures reach the caller.
-                return authService.AuthUser(authAttributeMethodDto);
+                return authService.AuthUser(authAttributeInfo);
             }
             catch (BusinessRulesException)
             {
@@ -254,10 +254,10 @@ namespace VallaLio.Business.Membership.Domain.UserContext
             authService.LocateAndApplyAuthMethod(userInfo.AuthAttribute, user);
 
             var roleService = new RoleService(context);
-            var appRole = roleService.GetRolesByApp(userInfo.AppCode).ToArray();
+            var appRoles = roleService.GetRolesByApp(userInfo.AppCode).ToArray();
 
             // Only roles that belong to the DTO's application are offered to the role helper.
-            RoleEntityHelper.ApplyRoles(user.Roles, appRole, userInfo.Roles);
+            RoleEntityHelper.ApplyRoles(user.Roles, appRoles, userInfo.Roles);
 
             // Only attributes flagged ApplyToUser reach the user's collection.
             ApplyAttributeValues(user.AttributeValues, userInfo.Attributes.Where(attr => attr.ApplyToUser).ToArray());
@@ -274,13 +274,13 @@ namespace VallaLio.Business.Membership.Domain.UserContext
         {
             // Except compares codes exactly, while the lookups below ignore case, so codes
             // differing only by case count as both removed and added.
-            var areRemoved = attributeValues.Select(attrib => attrib.AttributeCode).Except(
+            var attributesToRemove = attributeValues.Select(attrib => attrib.AttributeCode).Except(
                 attributeInfoToApply.Select(attrInfo => attrInfo.AttributeCode)).ToList();
 
-            var areAdded = attributeInfoToApply.Select(attrInfo => attrInfo.AttributeCode).Except(
+            var attributesToAdd = attributeInfoToApply.Select(attrInfo => attrInfo.AttributeCode).Except(
                 attributeValues.Select(attrib => attrib.AttributeCode)).Select(code => attributeInfoToApply.FirstOrDefault(attrInfo => attrInfo.AttributeCode.Equals(code, StringComparison.InvariantCultureIgnoreCase))).ToList();
 
-            areRemoved.ForEach(
+            attributesToRemove.ForEach(
                 code =>
                 this.UserAttributeValue.Remove(attributeValues.FirstOrDefault(
                     attrib => attrib.AttributeCode.Equals(code, StringComparison.InvariantCultureIgnoreCase))));
@@ -296,7 +296,7 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 
             // New attribute values get only code and value; the user link comes from adding them
             // to the user's collection.
-            areAdded.ForEach(
+            attributesToAdd.ForEach(
                 attrInfo =>
                 attributeValues.Add(
                     new UserAttributeValue{Value = attrInfo.Value, AttributeCode = attrInfo.AttributeCode}));
