@@ -35,10 +35,10 @@ namespace VallaLio.Business.Membership.Helper
         }
         public static void IncludeRole(this UserDto userDto, IList<string> roles)
         {
-            var dbRoles = new List<string>(userDto.Roles);
+            var currentRoles = new List<string>(userDto.Roles);
             // Union already drops duplicates, comparing case-sensitively, so "Admin" and "admin"
             // both stay.
-            userDto.Roles =  dbRoles.Union(roles).Distinct().ToArray();
+            userDto.Roles =  currentRoles.Union(roles).Distinct().ToArray();
         }
         public static bool InRol(this UserDto userDto, string rolCode)
         {
@@ -72,8 +72,8 @@ namespace VallaLio.Business.Membership.Helper
         {
             // A value marked ApplyToUser wins; otherwise the first entry with that code, whatever
             // its flag, is used. Codes match ignoring case in the current culture.
-            var info = userDto.Attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && info1.ApplyToUser) ??
-                userDto.Attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase));
+            var info = userDto.Attributes.FirstOrDefault(attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && attribute.ApplyToUser) ??
+                userDto.Attributes.FirstOrDefault(attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase));
 
             return info != null ? info.Value : null;
         }
@@ -83,7 +83,7 @@ namespace VallaLio.Business.Membership.Helper
             var attributes = new List<AttributeValueDto>(userDto.Attributes);
             // Both code and ApplyToUser must match, so one code can hold one user-level and one
             // other value side by side.
-            var info = attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (info1.ApplyToUser == applyToUser));
+            var info = attributes.FirstOrDefault(attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (attribute.ApplyToUser == applyToUser));
 
             if (info != null)
                 info.Value = value;

@@ -4,7 +4,8 @@ namespace VallaLio.Business.Membership.Code.Tables
 {
     /// <summary>
     /// Attribute codes for AuthAttributeDto.AttributeCode. Each one is meant to pair with a method
-    /// in AuthMethodTable, and the helpers compare them ignoring case.
+    /// in AuthMethodTable, and the helpers compare them ignoring case. The Crypto-prefixed codes are
+    /// stored forms of the plain key codes, kept as separate attributes.
     /// </summary>
     public class AuthAttributeTable : CodeTable
     {
@@ -26,10 +27,6 @@ namespace VallaLio.Business.Membership.Code.Tables
 
         public readonly CodeItem CryptoAppleKey = new CodeItem { Code = "CryptoAppleKey", Name = "Apple Key cifrada" };
 
-        /// <summary>
-        /// The Crypto-prefixed codes are stored forms of the plain key codes, kept as separate
-        /// attributes.
-        /// </summary>
         public readonly CodeItem FacebookUserName = new CodeItem { Code = "FacebookUserName", Name = "Nombre de usuario para autenticación facebook" };
 
         public readonly CodeItem BriredexUserId = new CodeItem { Code = "BriredexUserId", Name = "Id Usuario de Briredex" };

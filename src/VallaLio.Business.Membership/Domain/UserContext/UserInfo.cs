@@ -78,8 +78,8 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 		{
 			// A matching attribute with ApplyToUser set wins; otherwise the first match of any
 			// kind is used. Codes compare ignoring case.
-			var info = Attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (info1.ApplyToUser))
-						?? Attributes.FirstOrDefault(info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase));
+			var info = Attributes.FirstOrDefault(attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && (attribute.ApplyToUser))
+						?? Attributes.FirstOrDefault(attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase));
 
 			if(info != null)
 			{
@@ -95,7 +95,7 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 		public void SetAttributeValue(string attributeCode, string value, bool applyToUser = true)
 		{
 			var info = Attributes.FirstOrDefault(
-							info1 => info1.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && ((info1.ApplyToUser == applyToUser))
+							attribute => attribute.AttributeCode.Equals(attributeCode, StringComparison.CurrentCultureIgnoreCase) && ((attribute.ApplyToUser == applyToUser))
 				);
 			if (info == null)
 			{
@@ -125,7 +125,7 @@ namespace VallaLio.Business.Membership.Domain.UserContext
 			if (methodData == null) return null;
 
 			var codeValue = methodData.AuthData.FirstOrDefault(
-							   value => value.Code.Equals(valueCode, StringComparison.CurrentCultureIgnoreCase)
+							   item => item.Code.Equals(valueCode, StringComparison.CurrentCultureIgnoreCase)
 				);
 			if (codeValue != null)
 			{
