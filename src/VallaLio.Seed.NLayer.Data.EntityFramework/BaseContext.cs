@@ -183,11 +183,11 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         /// For fields "A,B" on table T this builds "CREATE NONCLUSTERED INDEX IX_T_A_B ON T (A,B)";
         /// names are inserted into the SQL text as given.
         /// </summary>
-        private void CreateIndex(String field, String table, Boolean unique)
+        private void CreateIndex(String fields, String table, Boolean unique)
         {
             Database.ExecuteSqlCommand(
                 string.Format("CREATE {0}NONCLUSTERED INDEX IX_{1}_{2} ON {1} ({3})", (unique ? "UNIQUE " : ""), table,
-                              field.Replace(",", "_"), field));
+                              fields.Replace(",", "_"), fields));
         }
     }
 }

@@ -122,14 +122,14 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
             }
             catch (DataException dbException)
             {
-                var bre = new BusinessRulesException(dbException);
+                var businessRulesException = new BusinessRulesException(dbException);
 
                 // Rollback runs before the throw so the context is clean when the caller handles
                 // the exception.
                 if (rollbackIfFail)
                     RevertChanges();
 
-                throw bre;
+                throw businessRulesException;
             }
         }
 
@@ -215,9 +215,9 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
             Database.ExecuteSqlCommand(SqlExHelper.DropAllIndexes());
         }
 
-        private void CreateIndexEx(string table, string field, bool unique)
+        private void CreateIndexEx(string table, string fields, bool unique)
         {
-            Database.ExecuteSqlCommand(SqlExHelper.DropAndCreateIndex(table, field, unique));
+            Database.ExecuteSqlCommand(SqlExHelper.DropAndCreateIndex(table, fields, unique));
         }
 
         private void DropIndexEx(string table, string fields)

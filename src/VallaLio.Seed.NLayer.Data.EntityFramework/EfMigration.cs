@@ -71,9 +71,9 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         /// Any existing index of the same name is dropped first, so calling this again replaces the
         /// index instead of failing.
         /// </summary>
-        private void CreateIndexEx(string table, string field, bool unique)
+        private void CreateIndexEx(string table, string fields, bool unique)
         {
-            Sql(SqlExHelper.DropAndCreateIndex(table, field, unique));
+            Sql(SqlExHelper.DropAndCreateIndex(table, fields, unique));
         }
 
         private void DropIndexEx(string table, string fields)
