@@ -32,7 +32,7 @@ namespace VallaLio.Seed.NLayer.Application
             ITypeAdapter typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
             // ToList runs the whole projection here, so an adapter failure surfaces in this call
             // rather than later, and an empty source gives an empty list.
-            return items.Select<EntityBase, TEntityDto>(en => typeAdapter.Adapt<TEntityDto>(en, adaptMode)).ToList();
+            return items.Select(entity => typeAdapter.Adapt<TEntityDto>(entity, adaptMode)).ToList();
         }
         
         public static TEntity ToEntity<TEntity>(this EntityDtoBase item,AdaptMode adaptMode = AdaptMode.Automatic) where TEntity : EntityBase, new()
@@ -49,7 +49,7 @@ namespace VallaLio.Seed.NLayer.Application
             if (adaptMode == AdaptMode.ManualUnidirectional) { throw new Exception(string.Format(Messages.exception_AdapterModeNotApplicable, adaptMode.ToString())); }
             ITypeAdapter typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
             // One adapter instance serves every element of the list.
-            return items.Select<EntityDtoBase, TEntity>(dto => typeAdapter.Adapt<TEntity>(dto, adaptMode)).ToList();
+            return items.Select(dto => typeAdapter.Adapt<TEntity>(dto, adaptMode)).ToList();
         }
 
 

@@ -489,7 +489,7 @@ namespace VallaLio.Business.Membership.RegisterUser.ViewModel
         private void OnUserCreateSuccess(bool success)
         {
             EventHandler<MemberUserViewModel.UserCreateSuccessEventArgs> handler = UserCreateSuccess;
-            // Success is always true from the shown caller, because failures surface through
+            // Its only caller, AddMemberUserExcecute, passes true; failures surface through
             // ErrorMessage instead.
             if (handler != null) handler(this, new UserCreateSuccessEventArgs(success));
         

@@ -27,9 +27,9 @@ namespace VallaLio.Business.Membership.LoginUser.View.Helper
                 return true;
             }
 
-            Visibility visible = (Visibility)value;
+            Visibility visibility = (Visibility)value;
 
-            return visible == Visibility.Visible;
+            return visibility == Visibility.Visible;
         }   
     }
 }

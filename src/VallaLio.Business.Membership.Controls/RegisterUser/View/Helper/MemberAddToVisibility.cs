@@ -28,9 +28,9 @@ namespace VallaLio.Business.Membership.RegisterUser.View.Helper
                 return true;
             }
 
-            Visibility visible = (Visibility)value;
+            Visibility visibility = (Visibility)value;
 
-            return visible == Visibility.Visible;
+            return visibility == Visibility.Visible;
         }   
     }
 }
