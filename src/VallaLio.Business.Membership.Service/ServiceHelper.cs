@@ -42,7 +42,7 @@ namespace VallaLio.Business.Membership.Service
             // once.
             retVal.Roles = retValRoles.Union(user.Roles.Select(r => r.Code)).Distinct().ToArray();
 
-            AssignAuthMethods(user, retVal);
+            AssignAuthAttributes(user, retVal);
             // Passing true marks these attributes as user-level; member attributes are passed
             // false.
             AssignAttributes(user.AttributeValues, retVal, true);
@@ -92,7 +92,7 @@ namespace VallaLio.Business.Membership.Service
             return userDto;
         }
 
-        private static void AssignAuthMethods(User user, UserDto userDto)
+        private static void AssignAuthAttributes(User user, UserDto userDto)
         {
             userDto.AuthAttribute = user.AuthValues.Select(r => new AuthAttributeDto
             {

@@ -31,12 +31,12 @@ namespace VallaLio.Business.Membership.Service.UserAccess
             }
             userDto.Id = user.Id;
             // Runs before the user's own roles and attributes so member data is merged first.
-            MemberToUserInfo(user.Member, userDto);
+            MemberToDto(user.Member, userDto);
             // Copying requires userDto.Roles to be non-null; a fresh UserDto must initialise it or
             // this throws.
             var existingRoles = new List<string>(userDto.Roles);
             // Union keeps existing codes first and drops duplicates, so member roles from
-            // MemberToUserInfo are kept and a code held by both member and user appears once; the
+            // MemberToDto are kept and a code held by both member and user appears once; the
             // comparison is case-sensitive.
             userDto.Roles = existingRoles.Union(user.Roles.Select(r => r.Code)).Distinct().ToArray();
             userDto.AppCode = user.Application.Code;
@@ -48,7 +48,7 @@ namespace VallaLio.Business.Membership.Service.UserAccess
         /// A null member leaves the DTO untouched; the new UserDto created here is never returned,
         /// so the caller only sees changes when it passes its own DTO.
         /// </summary>
-        private static void MemberToUserInfo(Member member, UserDto userDto = null)
+        private static void MemberToDto(Member member, UserDto userDto = null)
         {
 
             if (member == null)

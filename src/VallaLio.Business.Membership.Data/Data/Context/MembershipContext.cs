@@ -124,8 +124,6 @@ namespace VallaLio.Business.Membership.Data.Context
             modelBuilder.Entity<User>().Property(e => e.UserName).HasColumnAnnotation("Index",
                             new IndexAnnotation(new IndexAttribute() { IsUnique = true }));
 
-            // Called last so the base context can add or override configuration after these
-            // settings.
             base.OnModelCreating(modelBuilder);
         }
     }
